@@ -27,6 +27,7 @@ namespace RightFrom2010_shared
         private Outlook.Explorer oExplorer = null;
         private Outlook.NameSpace oNS = null;
         private Outlook.Stores oStores = null;
+        private Outlook.Inspectors oInspectors = null;
 
         private string sSignaturesFolder = null;
 
@@ -65,6 +66,120 @@ namespace RightFrom2010_shared
                     oStores = oNS.Stores;
                 }
                 catch { }
+            }
+        }
+
+        public void OnDisconnection(ext_DisconnectMode disconnectMode, ref System.Array custom)
+        {
+            if (oMailItem != null)
+            {
+                try
+                {
+                    oMailItem.Open -= new Outlook.ItemEvents_10_OpenEventHandler(oMailItem_Open);
+                }
+                catch { }
+                oMailItem = null;
+            }
+
+            if (oInspectors != null)
+            {
+                try
+                {
+                    oInspectors.NewInspector -= new Outlook.InspectorsEvents_NewInspectorEventHandler(oInspectors_NewInspector);
+                }
+                catch { }
+                oInspectors = null;
+            }
+
+            if (oOutlook != null)
+            {
+                try
+                {
+                    oOutlook.OptionsPagesAdd -= new Outlook.ApplicationEvents_11_OptionsPagesAddEventHandler(oOutlook_OptionsPagesAdd);
+                }
+                catch { }
+            }
+
+            oExplorer = null;
+            oStores = null;
+            oNS = null;
+            oOutlook = null;
+        }
+
+        public void OnStartupComplete(ref System.Array custom)
+        {
+            if (oOutlook != null)
+            {
+                try
+                {
+                    sOLVersion = oOutlook.Version.Substring(0, 2);
+                    if (sOLVersion.EndsWith(".")) { sOLVersion = sOLVersion.Substring(0, 1); }
+                    int.TryParse(sOLVersion, out iOLVersion);
+                }
+                catch { }
+
+                sSignaturesFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Microsoft\\" + GetSigFolderName(sOLVersion);
+
+                try
+                {
+                    oExplorer = oOutlook.ActiveExplorer();
+                }
+                catch { }
+
+                try
+                {
+                    oOutlook.OptionsPagesAdd += new Outlook.ApplicationEvents_11_OptionsPagesAddEventHandler(oOutlook_OptionsPagesAdd);
+                }
+                catch { }
+
+                try
+                {
+                    oInspectors = oOutlook.Inspectors;
+                    oInspectors.NewInspector += new Outlook.InspectorsEvents_NewInspectorEventHandler(oInspectors_NewInspector);
+                }
+                catch { }
+            }
+        }
+
+        private void oInspectors_NewInspector(Outlook.Inspector Inspector)
+        {
+            Outlook.MailItem oItem = null;
+
+            try
+            {
+                oItem = Inspector.CurrentItem as Outlook.MailItem;
+            }
+            catch { }
+
+            if (oItem != null)
+            {
+                bool blhSent = true;
+
+                try
+                {
+                    blhSent = oItem.Sent;
+                }
+                catch { }
+
+                if (!blhSent)
+                {
+                    if (oMailItem != null)
+                    {
+                        try
+                        {
+                            oMailItem.Open -= new Outlook.ItemEvents_10_OpenEventHandler(oMailItem_Open);
+                        }
+                        catch { }
+                    }
+
+                    oMailItem = oItem;
+
+                    try
+                    {
+                        oMailItem.Open += new Outlook.ItemEvents_10_OpenEventHandler(oMailItem_Open);
+                    }
+                    catch { }
+                }
             }
         }
 
@@ -153,6 +268,67 @@ namespace RightFrom2010_shared
         private void oMailItem_Open(ref bool Cancel)
         {
             HandleItem();
+        }
+
+        private void HandleItem()
+        {
+            Outlook.Store oStore = null;
+
+            try
+            {
+                oStore = oExplorer.CurrentFolder.Store;
+            }
+            catch { }
+
+            if (oStore != null)
+            {
+                bool blhAdditionalMailbox = false;
+                string sStoreID = null;
+
+                try
+                {
+                    blhAdditionalMailbox = oStore.ExchangeStoreType == Outlook.OlExchangeStoreType.olExchangeMailbox;
+                    sStoreID = oStore.StoreID;
+                }
+                catch { }
+
+                if (blhAdditionalMailbox && !string.IsNullOrEmpty(sStoreID))
+                {
+                    ReplaceFrom(GetAddressFromID(sStoreID));
+
+                    bool blhReplyForward = false;
+                    string sProfileName = null;
+                    string sDefaultStoreID = null;
+
+                    try
+                    {
+                        blhReplyForward = oMailItem.ConversationIndex.Length > 44;
+                    }
+                    catch { }
+
+                    try
+                    {
+                        sProfileName = oNS.CurrentProfileName;
+                        sDefaultStoreID = oNS.DefaultStore.StoreID;
+                    }
+                    catch { }
+
+                    string sSignature = GetCustSigsByDeliveryStoreEntryID(sProfileName, sStoreID, blhReplyForward);
+                    if (string.IsNullOrEmpty(sSignature) && !string.IsNullOrEmpty(sDefaultStoreID))
+                    {
+                        sSignature = GetDefSigsByDeliveryStoreEntryID(sProfileName, sDefaultStoreID, blhReplyForward);
+                    }
+
+                    if (!string.IsNullOrEmpty(sSignature))
+                    {
+                        try
+                        {
+                            oMailItem.HTMLBody = ConvertSignature1(sSignature) + oMailItem.HTMLBody;
+                        }
+                        catch { }
+                    }
+                }
+            }
         }
 
         private string GetAddressFromID(string sID)
