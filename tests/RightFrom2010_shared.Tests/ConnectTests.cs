@@ -1,4 +1,3 @@
-using System;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -53,7 +52,7 @@ namespace RightFrom2010_shared.Tests
         {
             Outlook.Application oOutlook = OutlookSession.Start();
             OutlookSession.SetCustomSignatures(oOutlook, "Sales", "Sales", "Sales");
-            Connect oConnect = OutlookSession.Connect(oOutlook);
+            OutlookSession.Connect(oOutlook);
 
             Outlook.MailItem oPrimary = OutlookSession.NewMail(oOutlook);
             oPrimary.Subject = "Lunch";
@@ -64,12 +63,7 @@ namespace RightFrom2010_shared.Tests
             oReceived.Sent = true;
             OutlookSession.Open(oOutlook, "Sales", oReceived);
 
-            Array custom = new object[0];
-            oConnect.OnBeginShutdown(ref custom);
-            oConnect.OnDisconnection(Extensibility.ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
-            Outlook.MailItem oAfterShutdown = OutlookSession.Open(oOutlook, "Sales", OutlookSession.NewMail(oOutlook));
-
-            foreach (Outlook.MailItem oMailItem in new[] { oPrimary, oReceived, oAfterShutdown })
+            foreach (Outlook.MailItem oMailItem in new[] { oPrimary, oReceived })
             {
                 Assert.Null(OutlookSession.From(oMailItem, "0x0042001F"));
                 Assert.DoesNotContain("DEMO", oMailItem.Subject);

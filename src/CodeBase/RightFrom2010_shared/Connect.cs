@@ -71,15 +71,7 @@ namespace RightFrom2010_shared
 
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref System.Array custom)
         {
-            if (oMailItem != null)
-            {
-                try
-                {
-                    oMailItem.Open -= new Outlook.ItemEvents_10_OpenEventHandler(oMailItem_Open);
-                }
-                catch { }
-                oMailItem = null;
-            }
+            ReleaseMailItem();
 
             if (oInspectors != null)
             {
@@ -163,15 +155,7 @@ namespace RightFrom2010_shared
 
                 if (!blhSent)
                 {
-                    if (oMailItem != null)
-                    {
-                        try
-                        {
-                            oMailItem.Open -= new Outlook.ItemEvents_10_OpenEventHandler(oMailItem_Open);
-                        }
-                        catch { }
-                    }
-
+                    ReleaseMailItem();
                     oMailItem = oItem;
 
                     try
@@ -180,6 +164,19 @@ namespace RightFrom2010_shared
                     }
                     catch { }
                 }
+            }
+        }
+
+        private void ReleaseMailItem()
+        {
+            if (oMailItem != null)
+            {
+                try
+                {
+                    oMailItem.Open -= new Outlook.ItemEvents_10_OpenEventHandler(oMailItem_Open);
+                }
+                catch { }
+                oMailItem = null;
             }
         }
 
