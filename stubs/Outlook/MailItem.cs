@@ -18,6 +18,7 @@ namespace Microsoft.Office.Interop.Outlook
             oNS = oSession;
             Subject = "";
             HTMLBody = "";
+            EntryID = "";
             Recipients = new Recipients(oSession);
             PropertyAccessor = new PropertyAccessor();
             // A new conversation's index: a reserved byte, five bytes of the time and a GUID, 22 bytes.
@@ -32,6 +33,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         public string ConversationIndex { get; private set; }
 
+        // Empty until the item is saved.
+        public string EntryID { get; private set; }
+
         // The host marks a received message as sent.
         public bool Sent { get; set; }
 
@@ -45,6 +49,14 @@ namespace Microsoft.Office.Interop.Outlook
             if (Open != null)
             {
                 Open(ref blhCancel);
+            }
+        }
+
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(EntryID))
+            {
+                EntryID = BitConverter.ToString(Guid.NewGuid().ToByteArray()).Replace("-", "");
             }
         }
 

@@ -26,6 +26,13 @@ namespace RightFrom2010_shared.Tests
             Assert.Equal("RightFrom DEMO VERSION ", oMailItem.Subject);
             Assert.Equal("<p><img src=\"" + OutlookSession.sSignaturesFolder + "/Sales_files/image001.png\" alt=\"Contoso\">" +
                          "<br>Contoso Sales<br>sales@contoso.example</p>\r\n<p>Hello</p>", oMailItem.HTMLBody);
+
+            // Saved as a draft and opened again: left as it was saved.
+            oMailItem.Save();
+            string sSavedBody = oMailItem.HTMLBody;
+            OutlookSession.Open(oOutlook, "Sales", oMailItem);
+            Assert.Equal("RightFrom DEMO VERSION ", oMailItem.Subject);
+            Assert.Equal(sSavedBody, oMailItem.HTMLBody);
         }
 
         [Fact]

@@ -264,7 +264,19 @@ namespace RightFrom2010_shared
 
         private void oMailItem_Open(ref bool Cancel)
         {
-            HandleItem();
+            string sEntryID = null;
+
+            try
+            {
+                sEntryID = oMailItem.EntryID;
+            }
+            catch { }
+
+            // A saved draft opened again already has its From and signature.
+            if (string.IsNullOrEmpty(sEntryID))
+            {
+                HandleItem();
+            }
         }
 
         private void HandleItem()
