@@ -406,7 +406,7 @@ namespace RightFrom2010_shared
         private string GetDefSigsByDeliveryStoreEntryID(string sCurProfileName,string sDeliveryStoreEntryID,bool blhReplyForward)
         {
 
-            string sZigs = "";
+            string sSignature = "";
 
             if (!string.IsNullOrEmpty(sCurProfileName))
             {
@@ -498,7 +498,7 @@ namespace RightFrom2010_shared
 
                                     if (bta != null)
                                     {
-                                        sZigs = System.Text.Encoding.Unicode.GetString(bta).TrimEnd(new char[] { '\0' });
+                                        sSignature = System.Text.Encoding.Unicode.GetString(bta).TrimEnd(new char[] { '\0' });
                                     }
 
 
@@ -519,13 +519,13 @@ namespace RightFrom2010_shared
                 }
             }
 
-            return sZigs;
+            return sSignature;
         }
 
         private string GetCustSigsByDeliveryStoreEntryID(string sCurProfileName, string sDeliveryStoreEntryID, bool blhReplyForward)
         {
 
-            string sZigs = "";
+            string sSignature = "";
 
             if (!string.IsNullOrEmpty(sCurProfileName))
             {
@@ -617,7 +617,7 @@ namespace RightFrom2010_shared
 
                                     if (bta != null)
                                     {
-                                        sZigs = System.Text.Encoding.Unicode.GetString(bta).TrimEnd(new char[] { '\0' });
+                                        sSignature = System.Text.Encoding.Unicode.GetString(bta).TrimEnd(new char[] { '\0' });
                                     }
 
 
@@ -638,7 +638,7 @@ namespace RightFrom2010_shared
                 }
             }
 
-            return sZigs;
+            return sSignature;
         }
 
 
