@@ -272,7 +272,7 @@ namespace RightFrom2010_shared
             catch { }
             if (lvic != null)
             {
-                bool blnhDuplicated = true;
+                bool blnhNotDuplicated = true;
                 foreach (ListViewItem lvi2 in lvic)
                 {
                     try
@@ -282,13 +282,13 @@ namespace RightFrom2010_shared
                             lvi2.SubItems[2].Text == lvi.SubItems[2].Text &&
                             lvi2.SubItems[3].Text == lvi.SubItems[3].Text)
                         {
-                            blnhDuplicated = false;
+                            blnhNotDuplicated = false;
                             break;
                         }
                     }
                     catch { }
                 }
-                if (blnhDuplicated)
+                if (blnhNotDuplicated)
                 {
                     lvic.Add(lvi);
                 }
